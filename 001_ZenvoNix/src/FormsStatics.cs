@@ -43,7 +43,7 @@ namespace ZenvoNix
 			{
 				conv *= 1.5;
 			}
-			LargeFont = (double)fsc.ConvertFrom("Large") * conv;
+			LargeFont = (double)fsc.ConvertFromInvariantString("Large") * conv;
 			HugeFont = LargeFont * 1.2;
 			SmallFont = LargeFont / 1.2;
 			MenuFont = LargeFont * 1.15;

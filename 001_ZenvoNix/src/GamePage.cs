@@ -135,7 +135,7 @@ namespace ZenvoNix
 		private void HitTap ()
 		{
 			if (!this.isHitVisible) {
-				if (GameController.Instance.WhatsNext () == PhaseEnum.Play) {
+				if (GameController.Instance.WhatsNext () == PhaseEnum.GuessWord) {
 					GameController.Instance.Hit ();
 				}
 				this.Proceed ();
@@ -147,7 +147,7 @@ namespace ZenvoNix
 
 		private void SolveTap()
 		{
-			if (GameController.Instance.WhatsNext () == PhaseEnum.Play) {
+			if (GameController.Instance.WhatsNext () == PhaseEnum.GuessWord) {
 				GameController.Instance.Solve ();
 			}
 			this.Proceed ();
@@ -184,7 +184,7 @@ namespace ZenvoNix
 			}
 			currentState = GameController.Instance.WhatsNext ();
 			switch (currentState) {
-			case PhaseEnum.Play:
+			case PhaseEnum.GuessWord:
 				this.SetQuestion (GameController.Instance.GetQuestion ());
 				this.UpdateScore (GameController.Instance.GetScore ());
 				this.UpdateGrid (GameController.Instance.GetGrid ());
@@ -195,13 +195,13 @@ namespace ZenvoNix
 				}
 				this.PlaySound (false);
 				break;
-			// EndLost is acknowledged immediately and the next phase is handled by a recursive
+			// Good is acknowledged immediately and the next phase is handled by a recursive
 			// call.
-			case PhaseEnum.EndLost:
+			case PhaseEnum.Good:
 				GameController.Instance.NotificationDone ();
 				Proceed ();
 				break;
-			case PhaseEnum.Lost:
+			case PhaseEnum.Wrong:
 				this.ShowSplash (false, GameController.setup.TrNo + "!", this.labelQuestion1.Text + "\n" + this.labelQuestion2.Text);
 				break;
 			case PhaseEnum.Hit:
@@ -210,19 +210,19 @@ namespace ZenvoNix
 			case PhaseEnum.Solve:
 				this.ShowHitSolve (true);
 				break;
-			case PhaseEnum.Showpuzzle:
+			case PhaseEnum.Puzzle:
 				this.ShowPuzzle ();
 				break;
-			case PhaseEnum.Newlevel:
+			case PhaseEnum.NextLevel:
 				this.ShowSplash (true, "Tadaa!", "Level " + GameController.Instance.GetLevel ().ToString(), "Level_" + GameController.Instance.GetLevel ().ToString() + ".png", "Level " + GameController.Instance.GetLevel ().ToString());
 				break;
-			case PhaseEnum.Puzzlesolved:
+			case PhaseEnum.WrongPuzzle:
 				this.ShowSplash (false, GameController.setup.TrNo + "!", GameController.Instance.GetPuzzleSolution ());
 				break;
-			case PhaseEnum.EndGame:
+			case PhaseEnum.TheEnd:
 				this.ShowSplash (false, GameController.setup.TrEndOfGame, GameController.setup.TrWouldYouLikeToRestart, "end.png");
 				break;
-			case PhaseEnum.Badge:
+			case PhaseEnum.GetBadge:
 				string badge = GameController.Instance.GetBadge ();
 				this.ShowSplash (true, "Tadaa!\n \n " + GameController.setup.TrYouGetABadge, badge, this.GetSourceBadge (badge), GameController.setup.TrYouGetABadge + " " + badge);
 				break;

@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using NGraphics;
+using Rect = NGraphics.Rect;
 
 namespace ZenvoNix
 {

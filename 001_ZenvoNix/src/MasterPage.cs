@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace ZenvoNix
 {
 	public partial class MasterPage : CustomMasterDetailPage

@@ -124,16 +124,21 @@ namespace GameEngine
             LoadGameState();
         }
         
-        //Singleton access
+        static readonly object instanceLock = new object();
+
+        //Singleton access, also from the pages' worker threads
         public static GameController Instance
         {
             get
             {
-                if (instance == null)
+                lock (instanceLock)
                 {
-                    instance = new GameController();
+                    if (instance == null)
+                    {
+                        instance = new GameController();
+                    }
+                    return instance;
                 }
-                return instance;
             }
         }
 
@@ -687,6 +692,7 @@ namespace GameEngine
             else
             {
                 Tilt();
+                UpdateGridRemains(i, j);
                 SetPhase(PhaseEnum.Wrong);
             }
         }

@@ -8,6 +8,7 @@ using NGraphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = NGraphics.Color;
+using Rect = NGraphics.Rect;
 
 [assembly: ExportRenderer(typeof(NControlView), typeof(NControlViewRenderer))]
 namespace NControl.Droid
