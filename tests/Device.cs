@@ -99,5 +99,27 @@ namespace Tests
 		{
 			return screen.Split('\n').Count(l => l.StartsWith("gameGrid ") && l.Trim().EndsWith("picture"));
 		}
+
+		protected static void Answer()
+		{
+			Tap("gameGrid", AnswerCell());
+		}
+
+		// The last word of the Haus family still to learn is the question.
+		protected void AtBadge()
+		{
+			Engine();
+			var family = DBController.GetCollection<WelnozoFamily>().First(f => f.Name == "Haus");
+			var words = DBController.GetCollectionWithFilters<WelnozoTranslate>("where FamilyId = " + family.Id);
+			foreach (var w in words.Skip(1))
+			{
+				w.CountOK = 1;
+				DBController.Update(w);
+			}
+			DBController.SetParameter(ParameterEnum.LastWord, words[0].Id);
+			DBController.SetParameter(ParameterEnum.MaxScore, 5);
+			Start();
+			Answer();
+		}
 	}
 }

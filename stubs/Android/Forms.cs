@@ -39,6 +39,7 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			Context = activity;
 			Device.PlatformServices = new PlatformServices();
+			Device.Info = new ScreenInfo();
 			DependencyService.Register<ISystemResourcesProvider, SystemResources>();
 			Device.SetIdiom(TargetIdiom.Phone);
 			Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
@@ -147,6 +148,13 @@ namespace Xamarin.Forms.Platform.Android
 	{
 	}
 
+	class ScreenInfo : DeviceInfo
+	{
+		public override Size PixelScreenSize { get { return new Size(Host.ScreenWidth * Host.Density, Host.ScreenHeight * Host.Density); } }
+		public override Size ScaledScreenSize { get { return new Size(Host.ScreenWidth, Host.ScreenHeight); } }
+		public override double ScalingFactor { get { return Host.Density; } }
+	}
+
 	class SystemResources : ISystemResourcesProvider
 	{
 		public IResourceDictionary GetSystemResources()
@@ -164,13 +172,16 @@ namespace Xamarin.Forms.Platform.Android
 
 		protected override void EnableTimer()
 		{
-			timer = new Timer(_ => Host.Loop.Post(__ => SendSignals(), null), null, 16, 16);
+			if (timer == null)
+				timer = new Timer(_ => Host.Loop.Post(__ => SendSignals(), null), null, 16, 16);
+			Host.Animating = true;
 		}
 
 		protected override void DisableTimer()
 		{
 			timer?.Dispose();
 			timer = null;
+			Host.Animating = false;
 		}
 	}
 

@@ -221,6 +221,8 @@ namespace AndroidStandIn
 		/// </summary>
 		public static void Start(Assembly app)
 		{
+			// Work the app hands to the pool, and its timers, start at once, as on a phone.
+			ThreadPool.SetMinThreads(16, 16);
 			Loop?.Stop();
 			Loop = new UiLoop();
 			Activity = null;
@@ -285,6 +287,7 @@ namespace AndroidStandIn
 
 		internal static void Show(Page page)
 		{
+			Enable(Tree(page));
 			LayOut(page);
 			Appear(page);
 			Render();
@@ -367,7 +370,9 @@ namespace AndroidStandIn
 				return;
 			var pages = new List<Page> { Application.MainPage };
 			pages.AddRange(navigation.Modals);
-			foreach (var element in pages.SelectMany(Tree).OfType<VisualElement>().ToList())
+			var elements = pages.SelectMany(Tree).ToList();
+			Enable(elements);
+			foreach (var element in elements.OfType<VisualElement>())
 			{
 				IVisualElementRenderer renderer;
 				if (!renderers.TryGetValue(element, out renderer))
@@ -391,6 +396,17 @@ namespace AndroidStandIn
 			}
 		}
 
+		// Each element that Android has made a view for takes part in layout; the layouts that
+		// hold new ones lay out again.
+		static void Enable(IEnumerable<Element> elements)
+		{
+			var fresh = elements.OfType<IVisualElementController>().Where(e => !e.IsPlatformEnabled).ToList();
+			foreach (var e in fresh)
+				e.IsPlatformEnabled = true;
+			foreach (var layout in fresh.Select(e => ((Element)e).Parent).OfType<Layout>().Distinct().ToList())
+				layout.ForceLayout();
+		}
+
 		public static IVisualElementRenderer RendererOf(VisualElement element)
 		{
 			IVisualElementRenderer renderer;
@@ -409,8 +425,11 @@ namespace AndroidStandIn
 			return canvas;
 		}
 
+		internal static volatile bool Animating;
+
 		/// <summary>
-		/// Waits until the UI thread has had nothing to do for a while.
+		/// Waits until the UI thread has had nothing to do for a while, or, after a second, until
+		/// no animation runs (a page may poll the UI thread while it waits for a notice).
 		/// </summary>
 		public static void WaitIdle(int quietMs = 300, int maxMs = 8000)
 		{
@@ -418,7 +437,8 @@ namespace AndroidStandIn
 			while (Environment.TickCount64 - start < maxMs)
 			{
 				Thread.Sleep(20);
-				if (Application != null && Loop.IsIdle && Environment.TickCount64 - Loop.LastWork >= quietMs)
+				var quiet = Environment.TickCount64 - Loop.LastWork;
+				if (Application != null && Loop.IsIdle && (quiet >= quietMs || (Environment.TickCount64 - start >= 1000 && !Animating && quiet >= 150)))
 					return;
 			}
 		}
@@ -466,11 +486,11 @@ namespace AndroidStandIn
 				{
 					var name = NameOf(element);
 					if (element is Label && !string.IsNullOrWhiteSpace(((Label)element).Text))
-						lines.Add((name ?? "") + ": " + ((Label)element).Text.Replace("\n", " / "));
+						lines.Add((name != null ? name + ": " : "") + ((Label)element).Text.Replace("\n", " / "));
 					else if (element is Image && name != null)
 						lines.Add(name + ": " + (((Image)element).Source != null ? "picture" : "empty"));
 					else if (element is ProgressBar)
-						lines.Add((name ?? "") + ": progress " + ((ProgressBar)element).Progress.ToString("0.00"));
+						lines.Add((name != null ? name + ": " : "") + "progress " + ((ProgressBar)element).Progress.ToString("0.00"));
 				}
 				text = string.Join(Environment.NewLine, lines);
 			}, null);

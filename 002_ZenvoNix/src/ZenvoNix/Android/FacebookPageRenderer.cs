@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Facebook;
 using Xamarin.Facebook.XAndroid;
 
+[assembly: ExportRenderer(typeof(ZenvoNix.FacebookSharePage), typeof(ZenvoNix.Android.FacebookPageRenderer))]
 namespace ZenvoNix.Android
 {
 	public class FacebookPageRenderer : PageRenderer
