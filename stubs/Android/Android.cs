@@ -149,8 +149,6 @@ namespace Android.App
 	{
 		public Content.PM.ScreenOrientation RequestedOrientation { get; set; } = Content.PM.ScreenOrientation.Unspecified;
 
-		public int ContentView { get; private set; }
-
 		protected virtual void OnCreate(OS.Bundle savedInstanceState)
 		{
 		}
@@ -162,7 +160,6 @@ namespace Android.App
 
 		public void SetContentView(int layoutResId)
 		{
-			ContentView = layoutResId;
 			Host.Print("[" + GetType().Name + ": layout 0x" + layoutResId.ToString("x") + "]");
 		}
 
@@ -231,15 +228,6 @@ namespace Android.Graphics
 		}
 
 		public List<Stroke> Strokes { get; } = new List<Stroke>();
-
-		public int Width { get; private set; }
-		public int Height { get; private set; }
-
-		public Canvas(int width, int height)
-		{
-			Width = width;
-			Height = height;
-		}
 
 		public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
 		{

@@ -194,9 +194,7 @@ namespace AndroidStandIn
 		public const double Density = 3;
 
 		public static UiLoop Loop { get; private set; }
-		public static Activity Activity { get; private set; }
 		public static Application Application { get; private set; }
-		public static List<Exception> Errors { get; } = new List<Exception>();
 
 		static ModalNavigation navigation;
 		static ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers;
@@ -211,8 +209,6 @@ namespace AndroidStandIn
 
 		public static void Report(Exception e)
 		{
-			lock (Errors)
-				Errors.Add(e);
 			Console.Error.WriteLine("[error] " + e);
 		}
 
@@ -225,7 +221,6 @@ namespace AndroidStandIn
 			ThreadPool.SetMinThreads(16, 16);
 			Loop?.Stop();
 			Loop = new UiLoop();
-			Activity = null;
 			Application = null;
 			navigation = new ModalNavigation();
 			renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
@@ -239,8 +234,7 @@ namespace AndroidStandIn
 		{
 			Loop.Post(_ =>
 			{
-				Activity = (Activity)Activator.CreateInstance(activity);
-				Activity.Create();
+				((Activity)Activator.CreateInstance(activity)).Create();
 			}, null);
 		}
 
@@ -389,7 +383,7 @@ namespace AndroidStandIn
 				if (view.IsDirty && element.Width > 0)
 				{
 					view.IsDirty = false;
-					var canvas = new global::Android.Graphics.Canvas(view.Width, view.Height);
+					var canvas = new global::Android.Graphics.Canvas();
 					view.Draw(canvas);
 					canvases.AddOrUpdate(renderer, canvas);
 				}
