@@ -106,7 +106,7 @@ namespace Tests
 		}
 
 		// The last word of the Haus family still to learn is the question.
-		protected void AtBadge()
+		protected static void LastWordOfHaus()
 		{
 			Engine();
 			var family = DBController.GetCollection<WelnozoFamily>().First(f => f.Name == "Haus");
@@ -118,6 +118,11 @@ namespace Tests
 			}
 			DBController.SetParameter(ParameterEnum.LastWord, words[0].Id);
 			DBController.SetParameter(ParameterEnum.MaxScore, 5);
+		}
+
+		protected void AtBadge()
+		{
+			LastWordOfHaus();
 			Start();
 			Answer();
 		}

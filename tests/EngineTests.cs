@@ -155,16 +155,7 @@ namespace Tests
 		[Fact]
 		public void AFamilyReachingItsGoalGivesItsBadgeOnce()
 		{
-			Engine();
-			var family = DBController.GetCollection<WelnozoFamily>().First(f => f.Name == "Haus");
-			var words = DBController.GetCollectionWithFilters<WelnozoTranslate>("where FamilyId = " + family.Id);
-			foreach (var w in words.Skip(1))
-			{
-				w.CountOK = 1;
-				DBController.Update(w);
-			}
-			DBController.SetParameter(ParameterEnum.LastWord, words[0].Id);
-			DBController.SetParameter(ParameterEnum.MaxScore, 5);
+			LastWordOfHaus();
 			Forget();
 			var game = Engine();
 			game.GetQuestion();
