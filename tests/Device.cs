@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -98,6 +99,13 @@ namespace Tests
 		protected static int Cells(string screen)
 		{
 			return screen.Split('\n').Count(l => l.StartsWith("gameGrid ") && l.Trim().EndsWith("picture"));
+		}
+
+		// The sentence of db2.csv whose words the puzzle's pieces are.
+		protected static List<string> SentenceOf(IEnumerable<string> pieces)
+		{
+			var sentences = GameController.setup.ReadPackageFile("db2.csv").Split('\n').Select(l => l.Split(';').Last().Trim().Split(' ').ToList());
+			return sentences.First(s => s.OrderBy(w => w).SequenceEqual(pieces.OrderBy(w => w)));
 		}
 
 		protected static void Answer()

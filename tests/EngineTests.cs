@@ -108,9 +108,7 @@ namespace Tests
 		// The sentence of the current puzzle, from the pieces handed out.
 		static List<string> Sentence(GameController game)
 		{
-			var pieces = game.GetPuzzleWords();
-			var sentences = GameController.setup.ReadPackageFile("db2.csv").Split('\n').Select(l => l.Split(';').Last().Trim().Split(' ').ToList());
-			return sentences.First(s => s.OrderBy(w => w).SequenceEqual(pieces.OrderBy(w => w)));
+			return SentenceOf(game.GetPuzzleWords());
 		}
 
 		static GameController AtPuzzle(int level)

@@ -103,8 +103,7 @@ namespace Tests
 		static string SolvePuzzle(bool right)
 		{
 			var pieces = View<AbsoluteLayout>("animationArena").Children.Cast<Label>().Select(l => l.Text.Trim()).ToList();
-			var sentence = GameController.setup.ReadPackageFile("db2.csv").Split('\n').Select(l => l.Split(';').Last().Trim().Split(' ').ToList())
-				.First(w => w.OrderBy(x => x).SequenceEqual(pieces.OrderBy(x => x)));
+			var sentence = SentenceOf(pieces);
 			foreach (var word in right ? sentence : Enumerable.Reverse(sentence))
 				Tap("animationArena", pieces.IndexOf(word));
 			Tap("buttonDone");
