@@ -76,6 +76,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AWrongPictureTappedDuringTheHintStaysOutOfTheGrid()
+		{
+			Start();
+			Tap("labelQuestion2");
+			int cell = WrongCell();
+			Tap("gameGrid", cell);
+			AfterHint();
+			Tap("centerArea");
+			Assert.Contains("gameGrid " + cell + ": empty", Screen);
+		}
+
+		[Fact]
 		public void ATapOnTheHintLeavesOnlyTheAnswerWorthNothing()
 		{
 			Start();
@@ -131,6 +143,17 @@ namespace Tests
 			Assert.Contains("img: picture", Screen);
 			Assert.Contains("buttonFacebook: picture", Screen);
 			Assert.Equal(1, Game.GetLevel());
+		}
+
+		[Fact]
+		public void APuzzleUnderTheAdAtARestartWaitsForItsAnswer()
+		{
+			AtPuzzle();
+			Start(keepAd: true);
+			Assert.IsType<AdPage>(Host.Screen);
+			Tap("frame");
+			SolvePuzzle(true);
+			Assert.Equal("Level 1", Text("label2"));
 		}
 
 		[Fact]
@@ -233,10 +256,20 @@ namespace Tests
 		[Fact]
 		public void ARotationPutsAFreshGamePageIn()
 		{
+			Engine();
+			DBController.SetParameter(ParameterEnum.PuzzleWords, 200);
 			Start();
 			var page = GamePage.Instance;
-			Host.Rotate();
+			// The fresh page's piece is watched from the moment the rotation made it.
+			Thread adder = null;
+			Host.Loop.Send(_ =>
+			{
+				Host.Rotate();
+				View<AbsoluteLayout>("puzzleBox").ChildAdded += (sender, e) => adder = Thread.CurrentThread;
+			}, null);
 			Host.WaitIdle();
+			Assert.Same(Host.Loop.Thread, adder);
+			Assert.Contains("puzzleBox 0: picture", Screen);
 			Assert.NotSame(page, GamePage.Instance);
 			Assert.Same(GamePage.Instance, Host.Screen);
 			Assert.Equal(Game.GetQuestion().Item2, Text("labelQuestion2"));

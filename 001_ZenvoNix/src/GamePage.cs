@@ -5,6 +5,7 @@ using System.IO;
 using Xamarin.Forms;
 
 using GameEngine;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace ZenvoNix
@@ -22,6 +23,7 @@ namespace ZenvoNix
 		object puzzleLock = new object();
 
 		bool isHitVisible = false;
+		CancellationTokenSource hitTimer = new CancellationTokenSource ();
 		static int oldScore = -1;
 
 		static int newScore;
@@ -140,6 +142,7 @@ namespace ZenvoNix
 				}
 				this.Proceed ();
 			} else {
+				this.hitTimer.Cancel ();
 				GameController.Instance.NotificationDone ();
 				this.SolveTap ();
 			}
@@ -246,19 +249,21 @@ namespace ZenvoNix
 
 		private void ShowHitSolve(bool inSolve)
 		{
-			// Guards against starting a second timer while the answer is already displayed; the
-			// flag clears only after the timed Proceed runs.
-			if (!inSolve && !this.isHitVisible) {
+			// Guards against starting a second hint timer while the answer is already displayed; a
+			// solve replaces the hint's cancelled timer. The flag clears only after the timed Proceed
+			// runs.
+			if (inSolve || !this.isHitVisible) {
 				this.isHitVisible = true;
 				Tuple<string, string> sol = GameController.Instance.GetSolution ();
 				this.labelQuestion1.Text = sol.Item1;
 				this.labelQuestion2.Text = sol.Item2;
 				this.labelQuestion2.TextColor = Color.Red;
+				this.hitTimer = new CancellationTokenSource ();
 				Task.Delay (1000).ContinueWith (t => {
 					GameController.Instance.NotificationDone ();
 					this.Proceed ();
 					this.isHitVisible = false;
-				}, TaskScheduler.FromCurrentSynchronizationContext ());
+				}, this.hitTimer.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext ());
 			}
 		}
 
@@ -367,8 +372,8 @@ namespace ZenvoNix
 
 		public void UpdatePuzzle()
 		{
-			// The piece count is reconciled off the UI thread under puzzleLock; the continuation
-			// on the UI context lays the pieces out only when the box contents were changed.
+			// The piece count is reconciled under puzzleLock on the UI context, which alone may change
+			// the box; the continuation lays the pieces out only when the box contents were changed.
 			Task.Factory.StartNew(() => {
 				bool ret = false;
 				lock (this.puzzleLock) {
@@ -405,7 +410,7 @@ namespace ZenvoNix
 					this.oldPuzzleValue = newVal;
 				}
 				return ret;
-			}).ContinueWith (async t => {
+			}, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext ()).ContinueWith (async t => {
 				if (await t) {
 					this.MovePuzzle ();
 				}
@@ -454,6 +459,9 @@ namespace ZenvoNix
 		public void EndUserClick(int i, int j, Image inImage)
 		{
 			inImage.BackgroundColor = Color.Transparent;
+			// A picture tapped while the answer is on show ends that display and its timer.
+			this.hitTimer.Cancel ();
+			this.isHitVisible = false;
 			GameController.Instance.Play (i, j);
 			this.Proceed ();
 		}

@@ -28,8 +28,12 @@ namespace ZenvoNix
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			// This runs on every OnAppearing, so each appearance adds another recognizer and
-			// another set of pieces.
+			// Only the first appearance adds the done recognizer and the pieces; the page appears
+			// again when a modal over it closes.
+			if (animationArena.Children.Count > 0)
+			{
+				return;
+			}
 			TapGestureRecognizer tgr = new TapGestureRecognizer();
 			tgr.Tapped += (sender, e) => 
 			{
@@ -71,8 +75,9 @@ namespace ZenvoNix
 		protected override void OnDisappearing()
 		{
 			// didProceed makes sure the answer is submitted and the game goes on only once, even
-			// if the page disappears again.
-			if (!didProceed)
+			// if the page disappears again. A modal pushed over the page leaves it on the modal
+			// stack, and submits nothing.
+			if (!didProceed && !Navigation.ModalStack.Contains(this))
 			{
 				didProceed = true;
 				// The answer is the tapped order of the pieces, with the padding trimmed.

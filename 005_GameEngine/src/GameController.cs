@@ -491,11 +491,11 @@ namespace GameEngine
             return new Tuple<string, string>(String.Empty, String.Empty);
         }
 
-        // Returns the write solution to the hit requested by
+        // Returns the write solution to the hit or solve requested by
         // the user indicating what are the in-game phases
         public Tuple<String, String> GetSolution()
         {
-            if (WhatsNext() == PhaseEnum.Hit)
+            if (WhatsNext() == PhaseEnum.Hit || WhatsNext() == PhaseEnum.Solve)
             {
                 WelnozoTranslate w = GetWord();
                 DBController.GetChildren(w);
