@@ -40,6 +40,7 @@ namespace GameEngine
             var folderPath = Path.Combine(GameController.platform.GetMyFolder(), "welnozo.sqlitedb");
             if (inReset)
             {
+                DB.Close();
                 GameController.platform.DeleteFile(folderPath);
             }
             DB = new SQLiteConnection(GameController.platform.GetSQLitePlatform(), folderPath);
@@ -97,13 +98,14 @@ namespace GameEngine
         }
 
         /// <summary>
-        /// The order matters: save, replace the file with the packaged copy, reconnect, then
+        /// The order matters: save, close, replace the file with the packaged copy, reconnect, then
         /// restore. The version is written last, so it is recorded only after the restore has
         /// finished.
         /// </summary>
         private void Migrate(int inVersion)
         {
             SaveParameters();
+            DB.Close();
             var databasePath = Path.Combine(GameController.platform.GetMyFolder(), "welnozo.sqlitedb");
             try
             {

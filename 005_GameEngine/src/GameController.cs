@@ -528,9 +528,9 @@ namespace GameEngine
             {
                 for (int i = 0; i < PreviousPuzzle.Count; i++)
                 {
-                    // Puts a line break before a word when the current line plus that word would
-                    // exceed 15 characters.
-                    if (ret.Length + PreviousPuzzle[i].Length > 15)
+                    // Puts a line break before a word when the current line plus a space and that
+                    // word would exceed 15 characters.
+                    if (ret.Length + 1 + PreviousPuzzle[i].Length > 15)
                     {
                         if (ret.Length > 0)
                         {
@@ -541,7 +541,7 @@ namespace GameEngine
                     }
                     else
                     {
-                        ret += " " + PreviousPuzzle[i];
+                        ret += (ret.Length > 0 ? " " : "") + PreviousPuzzle[i];
                     }
                 }
                 return acc + ret;

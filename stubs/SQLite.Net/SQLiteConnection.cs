@@ -84,6 +84,11 @@ namespace SQLite.Net
 			return db.Query<T>(query, args);
 		}
 
+		public void Close()
+		{
+			db.Close();
+		}
+
 		internal object Find(object key, Type type)
 		{
 			return db.Find(key, Map(type));
