@@ -17,7 +17,7 @@ namespace Tests
 			Tap("buttonFacebook");
 			Thread.Sleep(600);
 			Host.WaitIdle();
-			Assert.Contains("[facebook feed: caption=You get a new badge Haus, message=Tadaa!\n \n You get a new badge, picture=http://images.example/WelnozoFB/F_Haus.png]", Output.ToString().Replace("\r", ""));
+			Assert.Contains("[facebook feed: caption=Tadaa!\n \n You get a new badge, message=You get a new badge Haus, picture=http://images.example/WelnozoFB/F_Haus.png]", Output.ToString().Replace("\r", ""));
 			Assert.IsType<GamePage>(Host.Screen);
 		}
 

@@ -81,8 +81,8 @@ namespace NControl.Droid
         public override bool OnTouchEvent(MotionEvent e)
         { 
             // Converts native pixels to Forms units. For example, an element 360 wide in a 1080 px
-            // view gives 1/3, so a touch at x=540 becomes 180.
-            var ScaleFactor = Element.Width / Width;
+            // view gives 1/3, so a touch at x=540 becomes 180. Without an element nothing is scaled.
+            var ScaleFactor = (Element?.Width ?? 0) / Width;
             var points = new[] { new NGraphics.Point(e.GetX () * ScaleFactor, e.GetY ()  * ScaleFactor) };
 			bool result = false;
 

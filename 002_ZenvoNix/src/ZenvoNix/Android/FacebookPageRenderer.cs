@@ -25,9 +25,9 @@ namespace ZenvoNix.Android
 
 			//Set the parameters
 			Bundle parameters = new Bundle ();
-			// Both values are read from the page's FBText and FBCaption properties.
-			parameters.PutString ("caption", ((FacebookSharePage)Element).FBText);
-			parameters.PutString ("message", ((FacebookSharePage)Element).FBCaption);
+			// The caption is the page's FBCaption and the message its FBText.
+			parameters.PutString ("caption", ((FacebookSharePage)Element).FBCaption);
+			parameters.PutString ("message", ((FacebookSharePage)Element).FBText);
 			// A picture is sent only when the page has an image. Each "ë" or "é" in its name
 			// becomes "e" in the URL.
 			if (((FacebookSharePage)Element).FBImg != null)
