@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: the Android and Java types that 002_ZenvoNix uses. Activities,
+// Stand-in for Mono.Android: the Android and Java types that ZenvoNix.Android uses. Activities,
 // views and the canvas are plain objects that the host (Host.cs) drives as a device would.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Xamarin.Forms Android platform: Forms.Init, the application activity and the
-// renderer base classes that 002_ZenvoNix uses, on top of the real Xamarin.Forms core.
+// renderer base classes that ZenvoNix.Android uses, on top of the real Xamarin.Forms core.
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for SQLite.Net-PCL (not served): the connection, the platform interface and the
-// attributes that 005_GameEngine uses. The database work is handed on to sqlite-net-pcl, which
+// attributes that GameEngine uses. The database work is handed on to sqlite-net-pcl, which
 // recognises only its own [PrimaryKey]/[AutoIncrement], so each mapping is built from the flags
 // that these attributes give.
 using System;
