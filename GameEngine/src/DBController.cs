@@ -175,8 +175,8 @@ namespace GameEngine
             // Takes the header plus at most 1000 data rows and keeps only lines with exactly 10
             // fields, so blank or malformed lines are dropped silently. RemoveAt(0) assumes the
             // first kept line is the header.
-            var parsedLinesO = allLines.Take(1001).Where(q => q.Split(';').ToList().Count == 10).Select(q => q.Split(';').ToList()).ToList();
-            parsedLinesO.RemoveAt(0);
+            var parsedLines = allLines.Take(1001).Where(q => q.Split(';').ToList().Count == 10).Select(q => q.Split(';').ToList()).ToList();
+            parsedLines.RemoveAt(0);
 
             //create Language table
             DB.CreateTable<WelnozoLanguage>();
@@ -194,7 +194,7 @@ namespace GameEngine
 
             // Genders come from both column 1 and column 4, so that every main and translation
             // gender found below is present in Genders.
-            var genderList = parsedLinesO.Select(q => q[1]).Union(parsedLinesO.Select(q => q[4])).Distinct().ToList();
+            var genderList = parsedLines.Select(q => q[1]).Union(parsedLines.Select(q => q[4])).Distinct().ToList();
             foreach (var g in genderList)
             {
                 var gender = new WelnozoGender();
@@ -209,7 +209,7 @@ namespace GameEngine
             //create families
             DB.CreateTable<WelnozoFamily>();
 
-            var familyList = parsedLinesO.Select(q => q[9]).Distinct().ToList();
+            var familyList = parsedLines.Select(q => q[9]).Distinct().ToList();
             foreach (var f in familyList)
             {
                 var family = new WelnozoFamily();
@@ -224,9 +224,9 @@ namespace GameEngine
 
             // Each (gender, article text) pair is one variant. The same article text can belong to
             // several genders, which is why lookups are nested by name and then by gender.
-            var articet = parsedLinesO.Select(q => new Tuple<string, string>(q[1], q[2])).Distinct().ToList();
+            var articleList = parsedLines.Select(q => new Tuple<string, string>(q[1], q[2])).Distinct().ToList();
             var articles = new Dictionary<string, Dictionary<WelnozoGender, WelnozoArticleVariant>>();
-            foreach (var a in articet)
+            foreach (var a in articleList)
             {
                 var art = new WelnozoArticleVariant();
                 art.Name = a.Item2;
@@ -247,7 +247,7 @@ namespace GameEngine
             DB.CreateTable<WelnozoWord>();
             DB.CreateTable<WelnozoTranslate>();
 
-            foreach (var l in parsedLinesO)
+            foreach (var l in parsedLines)
             {
                 var mainGender = Genders[l[1]];
                 var mainArticle = articles[l[2]][mainGender];
@@ -269,7 +269,7 @@ namespace GameEngine
 
 
                 var translate = new WelnozoTranslate();
-                translate.Word = mainWord; ;
+                translate.Word = mainWord;
                 translate.Translation = translationWord;
                 translate.Family = Families[l[9]];
                 translate.Img = l[6];
@@ -388,8 +388,7 @@ namespace GameEngine
 
         public static void GetChildren<T>(T o) where T : new()
         {
-            T t = o;
-            DBController.Instance.DB.GetChildren(t);
+            DBController.Instance.DB.GetChildren(o);
         }
         
     }

@@ -166,7 +166,7 @@ namespace GameEngine
             CurrentWord         = DBController.GetObjectByID<WelnozoTranslate>(DBController.GetParameter(ParameterEnum.LastWord));
             LastUserPlay        = DBController.GetObjectByID<WelnozoTranslate>(DBController.GetParameter(ParameterEnum.LastPlay));
             // A stored 1 means the player has already missed once this round.
-            HasTilted           = DBController.GetParameter(ParameterEnum.HasTilted) == 1 ? true : false;
+            HasTilted           = DBController.GetParameter(ParameterEnum.HasTilted) == 1;
             // Sorted once on load. Later CountOK changes do not reorder the list.
             Words               = DBController.GetCollection<WelnozoTranslate>().OrderBy(t => t.CountOK).ToList();
             GridRemains         = DBController.GetParameter(ParameterEnum.GridRemains);
@@ -346,7 +346,7 @@ namespace GameEngine
                 // Order of priority: a pending badge first, then a puzzle once the pieces cover
                 // every word of the sentence, otherwise a new word. Any phase other than NextGame
                 // is returned unchanged.
-                if (FamilyLevels.Values.Where(q => q.ShowBadge == true).FirstOrDefault() != null)
+                if (FamilyLevels.Values.Where(q => q.ShowBadge).FirstOrDefault() != null)
                 {
                     SetPhase(PhaseEnum.GetBadge);
                 }
@@ -486,7 +486,7 @@ namespace GameEngine
                 DBController.GetChildren(w);
                 DBController.GetChildren(w.Word);
                 DBController.GetChildren(w.Word.Article);
-                return new Tuple<string, string>("" + w.Word.Article.Name, w.Word.Name);
+                return new Tuple<string, string>(w.Word.Article.Name, w.Word.Name);
             }
             return new Tuple<string, string>(String.Empty, String.Empty);
         }
@@ -511,7 +511,7 @@ namespace GameEngine
         {
             // Clears one family's flag per call. Several pending badges therefore go through the
             // GetBadge phase one at a time.
-            FamilyProgress progress = FamilyLevels.Values.Where(q => q.ShowBadge == true).FirstOrDefault();
+            FamilyProgress progress = FamilyLevels.Values.Where(q => q.ShowBadge).FirstOrDefault();
             if (progress != null)
             {
                 progress.ShowBadge = false;
@@ -639,8 +639,8 @@ namespace GameEngine
         {
             int bit   = 1;
             // Cell number is row * 3 + column, which gives 0 to 11 for the 4 by 3 grid.
-            int bip   = i * 3 + j;
-            int mask  = bit << bip;
+            int cell  = i * 3 + j;
+            int mask  = bit << cell;
             SetGridRemains(GridRemains | mask);
         }
 
@@ -648,8 +648,8 @@ namespace GameEngine
         private bool CheckGridRemains(int i, int j)
         {
             int bit   = 1;
-            int bip   = i * 3 + j;
-            int mask  = bit << bip;
+            int cell  = i * 3 + j;
+            int mask  = bit << cell;
             // True while the cell's bit is clear, meaning the cell is still an option.
             return ((GridRemains & mask) != mask);
         }

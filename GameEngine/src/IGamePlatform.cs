@@ -1,6 +1,5 @@
 using System.IO;
 using System.Threading.Tasks;
-using System.Threading.Tasks;
 using SQLite.Net.Interop;
 
 namespace GameEngine
