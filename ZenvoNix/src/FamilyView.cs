@@ -12,7 +12,7 @@ namespace ZenvoNix
 
 			// The ratio of achieved to goal counts is also the bar's progress. A CountGoal of zero
 			// gives Infinity or NaN here.
-			float level = ((float)inFamily.CountOK / (float)inFamily.CountGoal);
+			float level = ((float)inFamily.CountOK / inFamily.CountGoal);
 
 			nameFamily.Text = inFamily.Name;
 			progressFamily.Progress = level;

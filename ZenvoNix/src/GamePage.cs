@@ -429,7 +429,7 @@ namespace ZenvoNix
 				// Children are placed in reverse order, and each later piece starts 50 ms slower,
 				// so the pieces slide in with a staggered effect.
 				for (int i = 0; i < count; i++) {
-					((Image)this.puzzleBox.Children [count - i - 1]).TranslateTo (marginWidth + (itemWidth * i)  - this.puzzleBox.Children [count - i - 1].X, 0, (uint)(1000+(i*50)));
+					this.puzzleBox.Children [count - i - 1].TranslateTo (marginWidth + (itemWidth * i)  - this.puzzleBox.Children [count - i - 1].X, 0, (uint)(1000+(i*50)));
 				}
 			}
 		}
@@ -492,18 +492,14 @@ namespace ZenvoNix
 						}
 					}
 					this.lastGrid = inGrid;
-					int num = 0;
 					foreach (List<string> lstr in inGrid) {
-						int numc = 0;
 						foreach (string str in lstr) {
 							if (str != null && str != string.Empty) {
 								gridItems.Add (this.GetImage (str));
 							}else{
 								gridItems.Add(null);
 							}
-							numc++;
 						}
-						num++;
 					}
 				}
 				return true;

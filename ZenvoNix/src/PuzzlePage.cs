@@ -66,8 +66,7 @@ namespace ZenvoNix
 				piece.GestureRecognizers.Add(tgr2); 
 				piece.InputTransparent = false;
 
-				Point p = new Point(0, 0);
-				animationArena.Children.Add(piece, p);
+				animationArena.Children.Add(piece, new Point(0, 0));
 				StorePiece(piece, i++, words.Count, true);
 			}
 		}

@@ -33,8 +33,7 @@ namespace ZenvoNix
 
         private void UpdateStyle()
         {
-			var label = (global::Android.Widget.TextView)Control;
-			label.Typeface = font;
+			Control.Typeface = font;
         }
 
     }

@@ -24,7 +24,7 @@ namespace NControl.Droid
         {
         }
 
-        public static void Init() { var now = DateTime.Now; }
+        public static void Init() { }
 
         protected override void OnElementChanged(ElementChangedEventArgs<NControlView> e)
         {
